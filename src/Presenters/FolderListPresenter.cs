@@ -9,7 +9,6 @@ using log4net;
 using JalraNo.Feedsource.Model;
 using JalraNo.Feedsource.Model.Entities;
 using JalraNo.Feedsource.Web.Utils.Views;
-using WHSCommon.WindowsSecurity;
 
 namespace JalraNo.Feedsource.Web.Utils.Presenters
 {
