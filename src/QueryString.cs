@@ -13,10 +13,11 @@ namespace JalraNo.Feedsource.Web.Utils
         public static Guid GetGuidParameter(HttpRequest request, string name)
         {
             object parameter = request.QueryString[name];
+            Guid id;
 
-            if ( parameter != null )
+            if ( parameter != null && Guid.TryParse(parameter.ToString(), out id) )
             {   
-                return new Guid(parameter.ToString());
+                return id;
             }
 
             return Guid.Empty;

@@ -187,11 +187,13 @@ namespace JalraNo.Feedsource.Web.Utils
         {
         try
         {
-            var de = new DirectoryEntry("WinNT://" + Environment.MachineName + ",computer");
-            DirectoryEntry deUser = de.Children.Find(identity.Account(), "user");
-            int flags = Convert.ToInt32(deUser.Properties["UserFlags"][0]);
+            using ( var de = new DirectoryEntry("WinNT://" + Environment.MachineName + ",computer") )
+            using ( DirectoryEntry deUser = de.Children.Find(identity.Account(), "user") )
+            {
+                int flags = Convert.ToInt32(deUser.Properties["UserFlags"][0]);
 
-            return ( flags & 0x0002 ) == 0;
+                return ( flags & 0x0002 ) == 0;
+            }
         }
         catch ( Exception e )
         {

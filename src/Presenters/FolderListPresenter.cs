@@ -43,16 +43,14 @@ namespace JalraNo.Feedsource.Web.Utils.Presenters
         }
 
         /// <summary>
-        /// Any exception is swallowed and only its message logged at debug level, so on failure the
-        /// view's Syndication is left unset.
+        /// Any exception is logged at debug level and answered with a 500 through StatusCode.
         /// </summary>
         public void InitView()
         {
             try
             {
                 // Users without remote access rights get a 403 through StatusCode and no feed;
-                // StatusCode must have a subscriber or this raises, and that exception is then
-                // swallowed below.
+                // StatusCode must have a subscriber or this raises.
                 if (Security.UserHasRemoteAccessRights(_view.User.Identity))
                 {
                     using (_consumer = new SyndicationServiceConsumer())
@@ -83,6 +81,8 @@ namespace JalraNo.Feedsource.Web.Utils.Presenters
                 {
                     Log.Debug(e.Message);
                 }
+
+                StatusCode(this, new StatusCodeEventArgs(500));
             }
         }
 
