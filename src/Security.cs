@@ -154,9 +154,9 @@ namespace JalraNo.Feedsource.Web.Utils
         {
             get
             {
-                var builtInAdministratorsSid = new SecurityIdentifier(WellKnownSidType.BuiltinRemoteDesktopUsersSid, null);
-                var builtInAdministratorsAccount = (NTAccount)builtInAdministratorsSid.Translate(typeof (NTAccount));
-                return builtInAdministratorsAccount.Value;
+                var remoteDesktopUsersSid = new SecurityIdentifier(WellKnownSidType.BuiltinRemoteDesktopUsersSid, null);
+                var remoteDesktopUsersAccount = (NTAccount)remoteDesktopUsersSid.Translate(typeof (NTAccount));
+                return remoteDesktopUsersAccount.Value;
             }
         }
 
@@ -170,7 +170,7 @@ namespace JalraNo.Feedsource.Web.Utils
 
         private static string Account(this IIdentity identity)
         {
-            return (identity.Name.Split('\\'))[1];    
+            return identity.Name.Split('\\')[1];    
         }
 
         private static GlobalSettings.RemoteAccessView RemoteAccessView(this IIdentity identity)
