@@ -1,6 +1,5 @@
 using System.Security.Principal;
 using System.ServiceModel.Syndication;
-using System.Web.UI;
 using JalraNo.Feedsource.Model.Enums;
 
 namespace JalraNo.Feedsource.Web.Utils.Views

@@ -1,7 +1,6 @@
 using System;
 using System.Security.Principal;
 using System.ServiceModel.Syndication;
-using System.Web.UI;
 using JalraNo.Feedsource.Model.Enums;
 
 namespace JalraNo.Feedsource.Web.Utils.Views
