@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.DirectoryServices;
 using System.IO;
 using System.Linq;
 using System.ServiceModel.Syndication;
@@ -100,7 +99,7 @@ namespace JalraNo.Feedsource.Web.Utils.Presenters
 
             // Only enabled folders the user can read are listed; ToList takes a snapshot before
             // items are built.
-            foreach (var folder in _consumer.GetFolders(false).Where(f => { return f.Enabled && Security.UserHasReadPermission(f.Path, _view.User.Identity); }).ToList())
+            foreach (var folder in _consumer.GetFolders(false).Where(f => f.Enabled && Security.UserHasReadPermission(f.Path, _view.User.Identity)).ToList())
             {
                 if (Security.UserHasReadPermission(folder.Path, _view.User.Identity))
                 {
@@ -263,7 +262,7 @@ namespace JalraNo.Feedsource.Web.Utils.Presenters
         /// </summary>
         private string GetFolderRssUrl(SyndicatedFolderWrapper folder, Model.Enums.SyndicationType type)
         {
-            return String.Format(String.Format("{0}&type={1}", GetFolderRssUrl(folder), type));
+            return String.Format("{0}&type={1}", GetFolderRssUrl(folder), type);
         }
     }
 }
