@@ -12,10 +12,10 @@ namespace JalraNo.Feedsource.Web.Utils
 
         public static Guid GetGuidParameter(HttpRequest request, string name)
         {
-            object parameter = request.QueryString[name];
+            string parameter = request.QueryString[name];
             Guid id;
 
-            if ( parameter != null && Guid.TryParse(parameter.ToString(), out id) )
+            if ( parameter != null && Guid.TryParse(parameter, out id) )
             {   
                 return id;
             }
@@ -25,13 +25,13 @@ namespace JalraNo.Feedsource.Web.Utils
 
         public static SyndicationType GetSyndicationTypeParameter(HttpRequest request, string name)
         {
-            object parameter = request.QueryString[name];
+            string parameter = request.QueryString[name];
 
             if ( parameter != null )
             {
                 try
                 {
-                    return (SyndicationType)Enum.Parse(typeof(SyndicationType), parameter.ToString(), true);
+                    return (SyndicationType)Enum.Parse(typeof(SyndicationType), parameter, true);
                 }
                 catch ( Exception e )
                 {
